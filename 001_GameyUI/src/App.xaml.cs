@@ -1,0 +1,9 @@
+using Gamey.Settings;
+using System.Windows;
+
+namespace Gamey.UI
+{
+    public partial class App : Application
+    {
+    }
+}
