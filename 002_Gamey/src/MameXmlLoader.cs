@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Xml.Linq;
 using System.Diagnostics;
+using Gamey.Internal;
 using Gamey.Settings;
 using System.Xml;
 using System.Text.RegularExpressions;
