@@ -73,6 +73,15 @@ namespace Gamey.UI
 
         void gameLoader_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            // A failed load is reported, and its empty or partial table is not bound.
+            if (e.Error != null)
+            {
+                statusBar.Items.Remove(progressBarItem);
+                statusLabel.Content = "Loading games failed";
+                MessageBox.Show(this, e.Error.Message, "Loading games failed", MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
+            }
+
             // Binding happens on the UI thread only after loading finishes.
             bindingSource.DataSource = dataSet;
             bindingSource.DataMember = dataSet.Games.TableName;
@@ -98,7 +107,15 @@ namespace Gamey.UI
             // The game name is passed as the whole argument, unquoted; MAME runs from its own
             // folder so it finds relative paths such as roms.
             var processStartInfo = new ProcessStartInfo { FileName = mamePath, Arguments = string.Format("{0}", gameName), WorkingDirectory = workingDirectory };
-            Process.Start(processStartInfo);
+            try
+            {
+                Process.Start(processStartInfo);
+            }
+            catch (Win32Exception ex)
+            {
+                // MAME could not be started, e.g. MamePath no longer points at it.
+                MessageBox.Show(this, ex.Message, "Starting the game failed", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
         }
 
         #region Search/Local filtering
