@@ -73,10 +73,10 @@ namespace Gamey.UI
 
         void gameLoader_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            statusBar.Items.Remove(progressBarItem);
             // A failed load is reported, and its empty or partial table is not bound.
             if (e.Error != null)
             {
-                statusBar.Items.Remove(progressBarItem);
                 statusLabel.Content = "Loading games failed";
                 MessageBox.Show(this, e.Error.Message, "Loading games failed", MessageBoxButton.OK, MessageBoxImage.Error);
                 return;
@@ -87,7 +87,6 @@ namespace Gamey.UI
             bindingSource.DataMember = dataSet.Games.TableName;
 
             dataGrid.ItemsSource = bindingSource;
-            statusBar.Items.Remove(progressBarItem);
             statusLabel.Content = "Ready";
         }
 
