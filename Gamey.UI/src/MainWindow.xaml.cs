@@ -67,8 +67,7 @@ namespace Gamey.UI
         {
             // Runs on a worker thread and fills the table before any binding, so the grid is never
             // attached while rows are added.
-            var gameLoader = new MameXmlLoader();
-            gameLoader.LoadGames(dataSet.Games);
+            new MameXmlLoader().LoadGames(dataSet.Games);
         }
 
         void gameLoader_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
@@ -105,7 +104,7 @@ namespace Gamey.UI
             var workingDirectory = System.IO.Path.GetDirectoryName(mamePath);
             // The game name is passed as the whole argument, unquoted; MAME runs from its own
             // folder so it finds relative paths such as roms.
-            var processStartInfo = new ProcessStartInfo { FileName = mamePath, Arguments = string.Format("{0}", gameName), WorkingDirectory = workingDirectory };
+            var processStartInfo = new ProcessStartInfo { FileName = mamePath, Arguments = gameName, WorkingDirectory = workingDirectory };
             try
             {
                 Process.Start(processStartInfo);
