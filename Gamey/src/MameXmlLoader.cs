@@ -109,19 +109,17 @@ namespace Gamey
         /// </summary>
         private XDocument LoadGameListXml()
         {
-            XDocument rootElement;
             if (File.Exists(GameListFilePath))
             {
                 using (StreamReader reader = File.OpenText(GameListFilePath))
                 {
-                    rootElement = LoadDocument(reader);
+                    return LoadDocument(reader);
                 }
             }
             else
             {
                 return CreateGameListXmlFromMameExecutable();
             }
-            return rootElement;
         }
 
         /// <summary>
