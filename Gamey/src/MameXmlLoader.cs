@@ -57,7 +57,7 @@ namespace Gamey
         {
             // The cached data file is tried first; any failure to read it falls back to the XML
             // path, which rewrites the cache.
-            if (!TryLoadBinaryDataSet(table))
+            if (!TryLoadCachedDataSet(table))
             {
                 LoadXmlDataSet(table);
             }
@@ -66,7 +66,7 @@ namespace Gamey
             MarkPresentGames(table);
         }
 
-        private bool TryLoadBinaryDataSet(GameyDataSet.GamesDataTable table)
+        private bool TryLoadCachedDataSet(GameyDataSet.GamesDataTable table)
         {
             if (!File.Exists(MammyDataFilePath))
             {
